@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
+using AgricultureApp.Services;
 
 namespace AgricultureApp
 {
@@ -129,7 +130,7 @@ namespace AgricultureApp
                     button.IsEnabled = true;
 
                    
-                    if (req.error == ErrorCode.NO_ERROR)
+                    if (req.error == Error.Success)
                     {
                         ResponsePayOrderTO r = (ResponsePayOrderTO)req.payload;
                         url = r.url;
@@ -218,7 +219,7 @@ namespace AgricultureApp
                     Request req = await new OrderServices().GetPaymentStatus(authtoken, dicParams["ProviderRef"]);
 
                     PaymentStatusTO paymentStatusTO = null;
-                    if (req.error == ErrorCode.NO_ERROR)
+                    if (req.error == Error.Success)
                     {
                         paymentStatusTO = (PaymentStatusTO)req.payload;
                     }

@@ -101,13 +101,13 @@ namespace AgricultureApp
 				});
 				AuthResponseTO auth=null;
 				
-				if(request.error == Error.No)
+				if(request.error == Error.Success)
 				{
 					auth=(AuthResponseTO)request.payload;
 					request = await new UserServices().ChangePassword(auth.Token, input);
 				}
 
-				if (request.error ==Error.No) {
+				if (request.error ==Error.Success) {
 					User user = App.Db.GetUser ();
 					// The old credentials are deleted before saving the new ones, so only the new
 					// password stays stored for this email.

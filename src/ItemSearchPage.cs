@@ -128,7 +128,7 @@ namespace AgricultureApp
 						// unsubmitted text affects later pages.
 						var request = await new OrderServices ().SearchItems (categoryID, searchbar.Text, page + 1, pagesize);
 
-						if (request.error == Error.NoError) {
+						if (request.error == Error.Success) {
 
 							// Assumes payload is a List<ItemTO> whenever error is NoError; any
 							// other type throws and shows the generic alert.
@@ -235,7 +235,7 @@ namespace AgricultureApp
 				// request.
 				lstEntry.Clear (); 
 
-				if (request.error == Error.NoError) {
+				if (request.error == Error.Success) {
 
 					var lst = (List<ItemTO>)request.payload;
 					foreach (var entry in lst) {
@@ -302,7 +302,7 @@ namespace AgricultureApp
 			{
 				var request = await new OrderServices ().SearchItems (categoryID, searchText, 1, pagesize);
 				lstEntry.Clear (); 
-				if (request.error == Error.NoError)
+				if (request.error == Error.Success)
 				{
 					var lst = (List<ItemTO>)request.payload;
 					foreach (var entry in lst)

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Linq;
 using Xamarin.Forms;
+using AgricultureApp.Services;
 
 namespace AgricultureApp
 {
@@ -53,18 +54,18 @@ namespace AgricultureApp
                 // A new token is obtained for every payment attempt and is also passed to BuyPage.
                 Request res = await (new UserServices()).Auth(new AuthTO() { email = App.UserInfo.Email, password = App.secret });
                 AuthResponseTO credentials = null;
-                if (res.error == Error.OK)
+                if (res.error == Error.Success)
                 {
                     credentials = (AuthResponseTO)res.payload;
                 }
-                if (res.error == Error.OK)
+                if (res.error == Error.Success)
                 {
 
                     // On success, payment continues in a modal BuyPage opened with the url
                     // returned by the server. The spinner is left running, and failure here shows
                     // an error but stays on this page.
                     res = await (new OrderServices()).PayOrder(credentials.Token, new PayOrderTO() { orderID = orderDetails.Id, lang = Langauge });
-                    if (res.error == Error.OK)
+                    if (res.error == Error.Success)
                     {
 
                         ResponsePayOrderTO payOrder = (ResponsePayOrderTO)res.payload;

@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using ModernHttpClient;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using AgricultureApp.Services;
 
 
 namespace AgricultureApp

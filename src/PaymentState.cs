@@ -9,7 +9,8 @@ namespace AgricultureApp
         Declined,
         Expired,
         Abandoned,
-        Error
+        Error,
+        Completed
     }
 
     /// <summary>

@@ -68,12 +68,12 @@ namespace AgricultureApp
                             password = App.secret                            
                         });
 
-                        if (response.error == Error.OK)
+                        if (response.error == Error.Success)
                         {
                             AuthResponseTO to = (AuthResponseTO)response.payload;
 
                             response = await new OrderServices().GetPaidOrders(to.Token, page+1, pagesize);
-                            if (response.error == Error.OK)
+                            if (response.error == Error.Success)
                             {
                                 // This local hides the field of the same name; only this.lstEntry
                                 // is bound to the list.
@@ -217,7 +217,7 @@ namespace AgricultureApp
                 email = App.UserInfo.Email,
                 password = App.secret                
             });
-            if (response.error == Error.OK)
+            if (response.error == Error.Success)
             {
 
                 authTO = (AuthResponseTO)response.payload;
@@ -236,7 +236,7 @@ namespace AgricultureApp
 
             // When sign-in fails, response still holds the auth error, so this branch is skipped
             // after the alert above.
-            if (response.error == Error.OK)
+            if (response.error == Error.Success)
             {
                 foreach (var l in (List<AgriOrderTO>)response.payload)
                 {

@@ -111,7 +111,7 @@ namespace AgricultureApp
 
 				// Stops before any request is sent and before controls are disabled, so the form
 				// stays editable when offline.
-				if(DependencyService.Get<INetwork>().InternetConnectionStatus() == NetStatus.NotConnected)
+				if(DependencyService.Get<INetwork>().InternetConnectionStatus() == NetworkStatus.NotReachable)
 				{
 					if(bEnglish)
 						await DisplayAlert("Connection Error", "Please make sure device is connected to the internet", "OK");
@@ -134,7 +134,7 @@ namespace AgricultureApp
 				var request = await new UserServices().Register(input);
 				loadingView.IsRunning = false;
 
-				if (request.error == Error.No) {
+				if (request.error == Error.Success) {
                     bool bError = false;
                     try {
 						var response=(AuthResponseTO)request.payload;

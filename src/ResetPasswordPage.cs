@@ -1,6 +1,7 @@
 using System;
 using Plugin.Connectivity;
 using Xamarin.Forms;
+using AgricultureApp.Services;
 
 namespace AgricultureApp
 {
@@ -77,7 +78,7 @@ namespace AgricultureApp
                 // shown on this screen.
                 to.lang = bEnglish ? "en" : "mt";
                 Request req = await new UserServices().ResetPassword(to);
-                if (req.error == ErrorCode.NO_ERROR)
+                if (req.error == Error.Success)
                 {
                     if (bEnglish)
                         await DisplayAlert("Information", "You will receive an email with the instructions to change the password", "OK");

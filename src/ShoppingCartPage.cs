@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Forms;
+using AgricultureApp.Services;
 
 namespace AgricultureApp
 {
@@ -51,7 +52,7 @@ namespace AgricultureApp
                     // through to the generic error branch below.
                     Request res = await (new UserServices()).Auth(new AuthTO() { email = App.UserInfo.Email, password = App.secret });
                     AuthResponseTO credentials = null;
-                    if (res.error == Error.OK)
+                    if (res.error == Error.Success)
                     {
                         credentials = (AuthResponseTO)res.payload;
 
@@ -66,7 +67,7 @@ namespace AgricultureApp
                         res = await (new OrderServices()).AddOrder(credentials.Token, new PreOrderTO() { lstItems = items, lang = Langauge });
                     }
 
-                    if (res.error == Error.OK)
+                    if (res.error == Error.Success)
                     {
                         // The cart is emptied only after the server accepts the order, so a failed
                         // submit keeps the customer's items.

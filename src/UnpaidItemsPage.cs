@@ -57,13 +57,13 @@ namespace AgricultureApp
                             password = App.secret                            
                         });
 
-                        if (response.error == Error.OK)
+                        if (response.error == Error.Success)
                         {
                             AuthResponseTO to = (AuthResponseTO)response.payload;
 
                             // A fresh sign-in token is obtained before every page request.
                             response = await new OrderServices().GetUnPaidOrders(to.Token, page + 1, pagesize);
-                            if (response.error == Error.OK)
+                            if (response.error == Error.Success)
                             {
                                 // This local hides the bound field; new rows go to this.lstEntry.
                                 var lstEntry = (List<AgriOrderTO>)response.payload;
@@ -190,7 +190,7 @@ namespace AgricultureApp
                 email = App.UserInfo.Email,
                 password = App.secret                
             });
-            if (response.error == Error.OK)
+            if (response.error == Error.Success)
             {
 
                 authTO = (AuthResponseTO)response.payload;
@@ -207,7 +207,7 @@ namespace AgricultureApp
             loadingView.IsRunning = false;
 
             // After a failed sign-in, response still holds that error, so no rows are added.
-            if (response.error == Error.OK)
+            if (response.error == Error.Success)
             {
                 foreach (var l in (List<AgriOrderTO>)response.payload)
                 {

@@ -5,6 +5,7 @@ using System.Net.Http;
 using ModernHttpClient;
 using Newtonsoft.Json;
 using System.Net.Http.Headers;
+using AgricultureApp.Services;
 
 namespace AgricultureApp
 {

@@ -448,7 +448,7 @@ namespace AgricultureApp
             // The controls are built only on success, so UpdateControls and the tap handlers
             // always have forecasts set. Other error kinds leave the page showing only the stopped
             // spinner.
-            if (result.error == Error.None)
+            if (result.error == Error.Success)
             {
                 // InitPage must run before UpdateControls because it creates every label and
                 // layout that UpdateControls writes to.
