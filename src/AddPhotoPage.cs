@@ -262,6 +262,7 @@ namespace AgricultureApp
                     {
                         iOSImg,
                         takePhoto,
+                        pickPhoto,
                         nextBtn
 
                     }
@@ -277,6 +278,7 @@ namespace AgricultureApp
                     {
                         img,
                         takePhoto,
+                        pickPhoto,
                         nextBtn
 
                     }

@@ -194,7 +194,8 @@ namespace AgricultureApp
                     new Label{Text = ""},
                     password,
                     loginBtn,
-                    registerBtn
+                    registerBtn,
+                    facebookLoginBtn
                 }
             };
 

@@ -129,6 +129,7 @@ namespace AgricultureApp
                     new MenuCell { Text = AppResources.Home.ToUpper(), Host = this, Image = "home" },
                         new MenuCell { Text = AppResources.ExtentionService.ToUpper(), Host = this, Image = "photo" },
                         new MenuCell { Text = AppResources.PickupInformation.ToUpper(), Host = this , Image = "about"},
+                        new MenuCell { Text = AppResources.Weather.ToUpper(), Host = this , Image = "weather"},
                         new MenuCell { Text = AppResources.Language.ToUpper(), Host = this , Image = "language"},
                         new MenuCell { Text = AppResources.ContactDetails.ToUpper(), Host = this , Image = "contact"},
                         new MenuCell { Text = AppResources.Login, Host = this , Image = "login"},
@@ -152,7 +153,9 @@ namespace AgricultureApp
                     new MenuCell { Text = AppResources.Home.ToUpper(), Host = this, Image = "home" },
                         new MenuCell { Text = AppResources.ExtentionService.ToUpper(), Host = this , Image = "photo"},
                         new MenuCell { Text = AppResources.PurchaseHistory.ToUpper(), Host = this , Image = "news"},
+                        new MenuCell { Text = AppResources.UnpaidItems.ToUpper(), Host = this , Image = "payment"},
                         new MenuCell { Text = AppResources.PickupInformation.ToUpper(), Host = this , Image = "about"},
+                        new MenuCell { Text = AppResources.Weather.ToUpper(), Host = this , Image = "weather"},
                         new MenuCell { Text = AppResources.Language.ToUpper(), Host = this , Image = "language"},
                         new MenuCell { Text = AppResources.ContactDetails.ToUpper(), Host = this , Image = "contact"},
                         new MenuCell { Text = AppResources.Logout.ToUpper(), Host = this , Image = "logout"},
@@ -248,8 +251,13 @@ namespace AgricultureApp
                         master.Detail = NavigationPageFactory.GetNavigationPage(new PurchaseHistoryPage());
                         break;
 
-                    // Only one spelling is matched here, so in the other language this row matches
-                    // no case.
+                    case "UNPAID ITEMS":
+                    case "OĠĠETTI MHUX IMĦALLASA":
+                        master.Detail = NavigationPageFactory.GetNavigationPage(new UnpaidItemsPage());
+                        break;
+
+                    // One spelling serves both languages: the Maltese row keeps the English text,
+                    // as the dashboard does.
                     case "EXTENSION SERVICE":
                         master.Detail = NavigationPageFactory.GetNavigationPage(new AddPhotoPage());
                         break;
