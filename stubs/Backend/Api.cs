@@ -230,8 +230,8 @@ namespace AgricultureApp.Backend
                 }
             });
 
-            // The billing stand-in: no payment is taken here, so the reference is declined and the
-            // browser is sent back to the app's return address.
+            // The billing stand-in: no payment is taken here, so the reference is declined unless a
+            // test let the bank accept it, and the browser is sent back to the app's return address.
             app.MapGet("/payment/{reference}", (string reference) =>
             {
                 lock (store.Lock)
@@ -239,8 +239,7 @@ namespace AgricultureApp.Backend
                     var payment = store.FindPayment(reference);
                     if (payment == null)
                         return Results.NotFound();
-                    if (payment.Status != Store.Authorised)
-                        payment.Status = Store.Declined;
+                    store.Settle(payment);
                     return Results.Redirect(ReturnAddress + "?ProviderRef=" + Uri.EscapeDataString(reference));
                 }
             });

@@ -16,6 +16,7 @@ namespace AgricultureApp.Backend
         public List<Order> Orders { get; } = new List<Order>();
         public List<Payment> Payments { get; } = new List<Payment>();
         public List<string> ResetRequests { get; } = new List<string>();
+        readonly HashSet<int> acceptedOrders = new HashSet<int>();
         readonly Dictionary<string, string> tokens = new Dictionary<string, string>();
         int nextOrderId = 1, nextLineId = 1;
 
@@ -122,17 +123,30 @@ namespace AgricultureApp.Backend
         public Payment FindPayment(string reference) => Payments.FirstOrDefault(p => p.Reference == reference);
 
         /// <summary>
-        /// What the bank answers once it has been paid; only a test calls this.
+        /// Lets the bank take the payments of an order; only a test calls this. Without it every
+        /// payment is declined.
         /// </summary>
-        public void MarkPaid(string reference)
+        public void AcceptPayments(int orderId)
         {
             lock (Lock)
+                acceptedOrders.Add(orderId);
+        }
+
+        /// <summary>
+        /// The payment page's answer: Authorised, and the order paid, when the bank takes it.
+        /// </summary>
+        public void Settle(Payment payment)
+        {
+            if (payment.Status == Authorised)
+                return;
+            if (!acceptedOrders.Contains(payment.OrderId))
             {
-                var payment = FindPayment(reference) ?? throw new ArgumentException("unknown payment " + reference);
-                payment.Status = Authorised;
-                payment.Paid = DateTime.Now;
-                Orders.First(o => o.Id == payment.OrderId).paidDate = payment.Paid;
+                payment.Status = Declined;
+                return;
             }
+            payment.Status = Authorised;
+            payment.Paid = DateTime.Now;
+            Orders.First(o => o.Id == payment.OrderId).paidDate = payment.Paid;
         }
 
         static readonly string[] MalteseDays = { "Il-Ħadd", "It-Tnejn", "It-Tlieta", "L-Erbgħa", "Il-Ħamis", "Il-Ġimgħa", "Is-Sibt" };

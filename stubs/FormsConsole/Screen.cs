@@ -61,7 +61,6 @@ namespace FormsConsole
                 args.SetResult(false);
                 return;
             }
-            output.WriteLine("QUESTION: " + args.Title + ": " + args.Message + " [" + args.Accept + " / " + args.Cancel + "]");
             question = args;
         }
 
