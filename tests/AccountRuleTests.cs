@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace AgricultureApp.Tests
@@ -69,9 +70,9 @@ namespace AgricultureApp.Tests
         }
 
         [Fact]
-        public void PagesShowTheConnectivityAlertWithoutTheBackend()
+        public async Task PagesShowTheConnectivityAlertWithoutTheBackend()
         {
-            Backend.App.StopAsync().Wait();
+            await Backend.App.StopAsync();
 
             var output = Run("tap LIVESTOCK", "back", "menu", "tap WEATHER");
 

@@ -51,9 +51,9 @@ namespace AgricultureApp.Tests
 
             var steps = output.Split("\n> ");
             Assert.Contains("- Olive tree |", steps[1]);
-            Assert.Single(steps[1].Split('\n').Where(l => l.StartsWith("- ")));
+            Assert.Single(steps[1].Split('\n'), l => l.StartsWith("- "));
             Assert.Contains("- Laying hen |", steps[2]);
-            Assert.Single(steps[2].Split('\n').Where(l => l.StartsWith("- ")));
+            Assert.Single(steps[2].Split('\n'), l => l.StartsWith("- "));
             Assert.Equal(22, steps[3].Split('\n').Count(l => l.StartsWith("- ")));
         }
 
