@@ -159,7 +159,8 @@ namespace AgricultureApp.Backend
                 }
             });
 
-            app.MapPost(shop + "deleteorder", async (HttpRequest request) =>
+            // Both calls name one of the user's unpaid orders in a PayOrderTO.
+            async Task<IResult> WithUnpaidOrder(HttpRequest request, Func<Order, JsonObject, IResult> then)
             {
                 var body = await Body(request);
                 lock (store.Lock)
@@ -170,30 +171,25 @@ namespace AgricultureApp.Backend
                     var order = store.UnpaidOrder(user, Number(body, "orderID"));
                     if (order == null)
                         return Failed(404, "Order not found", "No unpaid order has this number");
-                    store.DeleteOrder(order);
-                    return Ok(new { url = (string)null, failedItems = new List<OrderLine>() });
+                    return then(order, body);
                 }
-            });
+            }
 
-            app.MapPost(shop + "payorder", async (HttpRequest request) =>
+            app.MapPost(shop + "deleteorder", (HttpRequest request) => WithUnpaidOrder(request, (order, body) =>
             {
-                var body = await Body(request);
-                lock (store.Lock)
-                {
-                    var user = store.Authorize(request.Headers.Authorization);
-                    if (user == null)
-                        return Unauthorized();
-                    var order = store.UnpaidOrder(user, Number(body, "orderID"));
-                    if (order == null)
-                        return Failed(404, "Order not found", "No unpaid order has this number");
-                    var failed = store.FailedLines(order);
-                    if (failed.Count > 0)
-                        return Results.Json(new { url = (string)null, failedItems = failed }, json, statusCode: 409);
-                    var payment = store.StartPayment(order);
-                    var url = request.Scheme + "://" + request.Host + "/payment/" + payment.Reference + "?lang=" + Text(body, "lang");
-                    return Ok(new { url, failedItems = new List<OrderLine>() });
-                }
-            });
+                store.DeleteOrder(order);
+                return Ok(new { url = (string)null, failedItems = new List<OrderLine>() });
+            }));
+
+            app.MapPost(shop + "payorder", (HttpRequest request) => WithUnpaidOrder(request, (order, body) =>
+            {
+                var failed = store.FailedLines(order);
+                if (failed.Count > 0)
+                    return Results.Json(new { url = (string)null, failedItems = failed }, json, statusCode: 409);
+                var payment = store.StartPayment(order);
+                var url = request.Scheme + "://" + request.Host + "/payment/" + payment.Reference + "?lang=" + Text(body, "lang");
+                return Ok(new { url, failedItems = new List<OrderLine>() });
+            }));
 
             app.MapGet(shop + "paymentstatus/{reference}", (HttpRequest request, string reference) =>
             {

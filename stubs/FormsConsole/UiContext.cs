@@ -37,7 +37,8 @@ namespace FormsConsole
 
         /// <summary>
         /// Runs posted work until the queue is empty and no async handler is still running, or
-        /// until waiting() says the user must answer first. Gives up after idle of quiet time.
+        /// until waiting() says the user must answer first; stops waiting after idleMilliseconds
+        /// in which nothing was posted.
         /// </summary>
         public void Pump(System.Func<bool> waiting, int idleMilliseconds)
         {
