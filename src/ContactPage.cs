@@ -42,7 +42,7 @@ namespace AgricultureApp
                     new CustomLabel { Text = AppResources.Email.ToUpper() + " : ", FontAttributes = FontAttributes.Bold },
                     new CustomLabel { Text = "contact@agri-office.example" },
                     new CustomLabel { Text = AppResources.Telephones.ToUpper() + " : ", FontAttributes = FontAttributes.Bold },
-                    new CustomLabel { Text = "+356 2000 0000" }
+                    new CustomLabel { Text = "+356 0000 0000" }
                 }
             };
 
