@@ -2,10 +2,7 @@
 // text after every command and takes the user's commands from standard input:
 //   tap TEXT | type N TEXT | search TEXT | toggle N | step N VALUE | menu | back | answer TEXT | quit
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

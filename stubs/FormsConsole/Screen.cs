@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -200,7 +199,7 @@ namespace FormsConsole
                 using (var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }))
                 {
                     response = await client.GetAsync(uri);
-                    page.Text = Regex.Replace(Regex.Replace(await response.Content.ReadAsStringAsync(), "<[^>]*>", " "), @"\s+", " ").Trim();
+                    page.Text = PlainText(await response.Content.ReadAsStringAsync());
                 }
             }
             catch (HttpRequestException e)
@@ -214,6 +213,8 @@ namespace FormsConsole
             if (status >= 300 && status < 400 && response.Headers.Location != null)
                 Navigate(web, page, new Uri(uri, response.Headers.Location).ToString());
         }
+
+        static string PlainText(string html) => Regex.Replace(Regex.Replace(html, "<[^>]*>", " "), @"\s+", " ").Trim();
 
         static IEnumerable<Element> Children(Element element)
         {
@@ -367,7 +368,7 @@ namespace FormsConsole
                     break;
                 case WebView web:
                     if (web.Source is HtmlWebViewSource html)
-                        lines.Add(Regex.Replace(Regex.Replace(html.Html, "<[^>]*>", " "), @"\s+", " ").Trim());
+                        lines.Add(PlainText(html.Html));
                     else if (web.Source is UrlWebViewSource url)
                     {
                         lines.Add("web: " + url.Url);
