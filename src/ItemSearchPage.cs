@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Forms;
 using System.Collections;
+using System.Threading.Tasks;
 using AgricultureApp.Controls;
 namespace AgricultureApp
 {
@@ -23,6 +24,11 @@ namespace AgricultureApp
 		/// </summary>
 		int page = 1;
 		int pagesize = 20;
+
+		/// <summary>
+		/// Counts the searches started; a page fetched for an earlier search is not added.
+		/// </summary>
+		int searchCount = 0;
 
 		CustomSearchBar searchbar;
 		ActivityIndicator loadingView;
@@ -118,17 +124,18 @@ namespace AgricultureApp
 			list.ItemAppearing += async (object sender, ItemVisibilityEventArgs e) => {
 				var items = ((ListView)sender).ItemsSource as IList;
 				// Fires only when the last row in the collection appears, which triggers loading
-				// the next page.
-				if (items != null && e.Item == items[items.Count - 1]) {
+				// the next page, unless a load is already running.
+				if (items != null && e.Item == items[items.Count - 1] && !loadingView.IsRunning) {
 
 					loadingView.IsRunning = true;
+					int search = searchCount;
 
 					try {
-						// Uses the live search bar text, not the searchText field, so edited but
-						// unsubmitted text affects later pages.
-						var request = await new OrderServices ().SearchItems (categoryID, searchbar.Text, page + 1, pagesize);
+						// Uses the submitted searchText, so edited but unsubmitted search bar text
+						// does not affect later pages.
+						var request = await new OrderServices ().SearchItems (categoryID, searchText, page + 1, pagesize);
 
-						if (request.error == Error.Success) {
+						if (request.error == Error.Success && search == searchCount) {
 
 							// Assumes payload is a List<ItemTO> whenever error is NoError; any
 							// other type throws and shows the generic alert.
@@ -197,8 +204,7 @@ namespace AgricultureApp
 		}
 
         /// <summary>
-        /// Disables the search controls while searching; Search is not awaited, so they are enabled
-        /// again before its results arrive.
+        /// Disables the search controls while searching, until the results of Search arrive.
         /// </summary>
         async void PerformSearch()
         {
@@ -208,7 +214,7 @@ namespace AgricultureApp
             try
             {
                 searchText = searchbar.Text;
-                Search(searchbar.Text);
+                await Search(searchbar.Text);
                 
             }
             catch
@@ -224,10 +230,11 @@ namespace AgricultureApp
             clearSearch.IsEnabled = true;
         }
 
-		async void Search (string text)
+		async Task Search (string text)
 		{
             // Results restart at page 1; the scroll handler then asks for page 2.
             page = 1;
+            searchCount++;
 			try {
 				var request = await new OrderServices ().SearchItems (categoryID, text, 1, pagesize);
 
@@ -279,10 +286,12 @@ namespace AgricultureApp
 			}
 		}
 		/// <summary>
-		/// Adds a handler on every appearance; bInit makes sure the first load runs only once.
+		/// Keeps one handler however often the page appears; bInit makes sure the first load runs
+		/// only once.
 		/// </summary>
 		protected override void OnAppearing ()
 		{
+			base.Appearing -= Page_Appearing;
 			base.Appearing += Page_Appearing;
 		}
 

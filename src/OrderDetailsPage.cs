@@ -62,8 +62,8 @@ namespace AgricultureApp
                 {
 
                     // On success, payment continues in a modal BuyPage opened with the url
-                    // returned by the server. The spinner is left running, and failure here shows
-                    // an error but stays on this page.
+                    // returned by the server, with the spinner left running; failure here shows
+                    // an error, stops the spinner and stays on this page.
                     res = await (new OrderServices()).PayOrder(credentials.Token, new PayOrderTO() { orderID = orderDetails.Id, lang = Langauge });
                     if (res.error == Error.Success)
                     {
@@ -75,6 +75,7 @@ namespace AgricultureApp
                     else
                     {
                         await DisplayAlert(AppResources.Error, AppResources.ErrorInternet, "OK");
+                        loadingView.IsRunning = false;
                     }
                 }
                 else
@@ -160,8 +161,9 @@ namespace AgricultureApp
 
         protected override void OnAppearing()
         {
-            // Adds another handler each time the page appears, so later appearances run the
-            // formatting again for each handler added.
+            // Keeps one handler however often the page appears, so each appearance runs the
+            // formatting once.
+            Appearing -= Page_Appearing;
             Appearing += Page_Appearing;
         }
 

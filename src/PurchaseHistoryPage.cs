@@ -48,14 +48,14 @@ namespace AgricultureApp
             };
 
 
-            // Fires for every row that appears, but only the current last row starts a fetch, so
-            // scrolling to the end loads one more page.
+            // Fires for every row that appears, but only the current last row starts a fetch, and
+            // only when no load is running, so scrolling to the end loads one more page.
             list.ItemAppearing += async (sender, e) =>
             {
                 var lst = (sender as ListView).ItemsSource as System.Collections.IList;
                 // With an empty list, lst.Count - 1 is -1 and lst[-1] throws; this handler relies
                 // on rows existing before it runs.
-                if (lst != null && e.Item == lst[lst.Count - 1])
+                if (lst != null && e.Item == lst[lst.Count - 1] && !loadingView.IsRunning)
                 {
                     loadingView.IsRunning = true;
                     try
@@ -194,16 +194,16 @@ namespace AgricultureApp
 
         protected override void OnAppearing()
         {
-            // Subscribes on each OnAppearing, so the handler can be attached more than once; bInit
-            // keeps the load to a single run.
+            // Keeps one subscription however often the page appears; bInit keeps the load to a
+            // single run.
+            Appearing -= Page_Appearing;
             Appearing += Page_Appearing;
             
         }
 
         private async void Page_Appearing(object sender, EventArgs e)
         {
-            // Guards against the repeated subscriptions, so the first page loads only once per
-            // page instance.
+            // The first page loads only once per page instance.
             if (bInit == true)
                 return;
             bInit = true;
@@ -234,8 +234,8 @@ namespace AgricultureApp
 
             loadingView.IsRunning = false;
 
-            // When sign-in fails, response still holds the auth error, so this branch is skipped
-            // after the alert above.
+            // When sign-in fails, response still holds the auth error, so no rows are added and
+            // the alert above is not shown again.
             if (response.error == Error.Success)
             {
                 foreach (var l in (List<AgriOrderTO>)response.payload)
@@ -271,7 +271,7 @@ namespace AgricultureApp
                     };
                 }
             }
-            else if (response.error == Error.CommError)
+            else if (response.error == Error.CommError && authTO != null)
             {
                 await DisplayAlert(AppResources.Error, AppResources.FailedRetreive, "OK");
             }

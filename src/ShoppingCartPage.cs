@@ -78,10 +78,8 @@ namespace AgricultureApp
                     else if (res.error == Error.Conflict)
                     {
 
-                        // On conflict the whole cart is purged before the rejected items are
-                        // handled, so the per-item deletes below may find nothing left in the
-                        // database. The rows that stay on screen are not re-saved here.
-                        App.Db.PurgeCart();
+                        // On conflict only the rejected items are removed from the cart; the
+                        // accepted ones stay in the database and on screen.
                         ResponsePayOrderTO response = (ResponsePayOrderTO)res.payload;
                         foreach (var failed in response.failedItems)
                         {
@@ -109,8 +107,7 @@ namespace AgricultureApp
 
                         await DisplayAlert(AppResources.Information, AppResources.ItemsRemoved, "OK");
                         // The user stays on the cart page while any rows remain in the database;
-                        // with the purge above this count is zero, so the page returns to the
-                        // dashboard.
+                        // with none left, the page returns to the dashboard.
                         if (App.Db.ListShoppingItems().Count == 0)
                         {
                             ((App)App.Current).ShowMainPage(PageType.Dashboard);

@@ -17,8 +17,7 @@ namespace AgricultureApp
         ActivityIndicator loadingView;
         AbsoluteLayout overlay;
         /// <summary>
-        /// Last page number loaded by scrolling; UpdateData does not reset it, so after a reload,
-        /// scrolling asks for the page after the last one fetched before.
+        /// Last page number loaded; UpdateData resets it to 1 with each reload.
         /// </summary>
         int page = 1;
         int pagesize = 20;
@@ -40,13 +39,14 @@ namespace AgricultureApp
               
             };
 
-            // Only the current last row starts a fetch of the next page when it appears.
+            // Only the current last row starts a fetch of the next page when it appears, and only
+            // when no load is running.
             list.ItemAppearing += async (sender, e) =>
             {
                 var lst = (sender as ListView).ItemsSource as System.Collections.IList;
                 // An empty list makes lst[lst.Count - 1] throw; this relies on rows existing
                 // before it runs.
-                if (lst != null && e.Item == lst[lst.Count - 1])
+                if (lst != null && e.Item == lst[lst.Count - 1] && !loadingView.IsRunning)
                 {
                     loadingView.IsRunning = true;
                     try
@@ -178,8 +178,11 @@ namespace AgricultureApp
 
         async void UpdateData()
         {
-            // Cleared first so a reload does not add duplicate rows.
+            // Cleared first so a reload does not add duplicate rows, and the list is shown again
+            // in place of an earlier "no items" message.
             this.lstEntry.Clear();
+            page = 1;
+            Content = overlay;
 
             loadingView.IsRunning = true;
 
@@ -206,7 +209,8 @@ namespace AgricultureApp
 
             loadingView.IsRunning = false;
 
-            // After a failed sign-in, response still holds that error, so no rows are added.
+            // After a failed sign-in, response still holds that error, so no rows are added and
+            // the alert above is not shown again.
             if (response.error == Error.Success)
             {
                 foreach (var l in (List<AgriOrderTO>)response.payload)
@@ -217,8 +221,8 @@ namespace AgricultureApp
                     this.lstEntry.Add(l);
                 }
 
-                // With no orders, the content and spinner are replaced by a centred message; the
-                // list stays gone until a new page is built.
+                // With no orders, the content and spinner are replaced by a centred message until
+                // the next reload.
                 if (this.lstEntry.Count == 0)
                 {
                     string msg = "No Items";
@@ -244,7 +248,7 @@ namespace AgricultureApp
                     };
                 }
             }
-            else if (response.error == Error.CommError)
+            else if (response.error == Error.CommError && authTO != null)
             {
                 await DisplayAlert(AppResources.Error, AppResources.ErrorInternet, "OK");
             }

@@ -72,13 +72,16 @@ namespace AgricultureApp.Tests
         [Fact]
         public async Task PagesShowTheConnectivityAlertWithoutTheBackend()
         {
+            Run(Login);
             await Backend.App.StopAsync();
 
-            var output = Run("tap LIVESTOCK", "back", "menu", "tap WEATHER");
+            var output = Run("tap LIVESTOCK", "back", "menu", "tap WEATHER", "menu", "tap ORDER HISTORY", "menu", "tap UNPAID ITEMS");
 
             Assert.Equal(new[] {
                 "ALERT: Alert: Internet connectivity is required to perform operation [OK]",
-                "ALERT: Alert: Internet connectivity is required to perform operation [OK]" }, Alerts(output));
+                "ALERT: Alert: Internet connectivity is required to perform operation [OK]",
+                "ALERT: Error: Failed to retrieve details [OK]",
+                "ALERT: Error: Internet connectivity is required to perform operation [OK]" }, Alerts(output));
         }
     }
 }

@@ -49,7 +49,20 @@ namespace AgricultureApp.Tests
 
             Assert.Contains("ALERT: Error: Internet connectivity is required to perform operation [OK]", output);
             Assert.Contains("==== Order Details ====", Last(output));
+            Assert.DoesNotContain("(loading...)", Last(output));
             Assert.Empty(Store.Payments);
+        }
+
+        [Fact]
+        public void UnpaidItemsReloadEveryPageAfterAnOrderIsOpened()
+        {
+            var orders = Enumerable.Range(0, 21).Select(i => Store.PlaceOrder(Store.FindAccount(Email), new[] { (21, 1) })).ToList();
+
+            var output = Run(Login.Concat(new[] { "menu", "tap UNPAID ITEMS", "tap Order : " + orders[20].Id, "back" }).ToArray());
+
+            var rows = Last(output).Split('\n').Where(l => l.StartsWith("- Order : ")).ToList();
+            Assert.Equal(21, rows.Count);
+            Assert.Equal(21, rows.Distinct().Count());
         }
 
         [Fact]
