@@ -37,13 +37,12 @@ namespace AgricultureApp
             var entry = sender as Entry;
             var val = entry.Text; //The Text the Entry will have after this change is applied.
 
-            // Drops only the last character, so a paste that goes several characters over the
-            // limit is cut by one per TextChanged; each Text assignment raises the event again,
-            // and this repeats until the text fits.
+            // Text added at the end is cut to the limit; a change elsewhere is undone, so the
+            // characters already entered are kept.
             if (val != null && val.Length > MaxLength)
             {
-                val = val.Remove(val.Length - 1); //Remove Last character
-                entry.Text = val;  //Set the Text without the last character
+                var old = args.OldTextValue ?? "";
+                entry.Text = val.StartsWith(old) || old.Length > MaxLength ? val.Substring(0, MaxLength) : old;
             }
         }
     }

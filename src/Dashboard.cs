@@ -563,7 +563,7 @@ namespace AgricultureApp
                 email = "Formola [DATE]\n\n" +
                   "Isem u kunjom : [NAMESURNAME]\n\n"
                 + "Numru tat-telefon: [TELEPHONENO]\n\n"
-                + "Altitudni: [LATITUDE]\n\n"
+                + "Latitudni: [LATITUDE]\n\n"
                 + "Lonġitudni:[LONGITUDE]\n\n"
                 + "Deskrizzjoni :\n\n" +
                 "[DESCRIPTION]";

@@ -5,8 +5,7 @@ using System.Linq;
 namespace AgricultureApp
 {
     /// <summary>
-    /// Wraps one SQLite connection; every call except DeleteUser takes a single lock shared by all
-    /// instances.
+    /// Wraps one SQLite connection; every call takes a single lock shared by all instances.
     /// </summary>
     public class Database
     {
@@ -135,12 +134,12 @@ namespace AgricultureApp
                 return s[0];
             }
         }
-        /// <summary>
-        /// This call does not take the lock that every other method here takes.
-        /// </summary>
         internal void DeleteUser(User user)
         {
-            database.Delete(user);
+            lock (locker)
+            {
+                database.Delete(user);
+            }
         }
         #endregion
     }

@@ -239,10 +239,14 @@ namespace AgricultureApp
                     if (obj.error == Error.Success)
                     {
                         var login = (AuthResponseTO)obj.payload;
-                        var user = new User();
+                        var user = App.Db.GetUser() ?? new User();
                         user.Email = login.Email;
-                        // Always adds a new user row, even when one is already stored.
-                        App.Db.AddUser(user);
+                        // Keeps one local User row, as the e-mail login does: a stored one is
+                        // updated, else one is added.
+                        if (user.Id == 0)
+                            App.Db.AddUser(user);
+                        else
+                            App.Db.UpdateUser(user);
                         // The backend's secret is stored in place of a password, and App.secret is
                         // set from it.
                         storeService.SaveCredentials(user.Email, login.Secret);

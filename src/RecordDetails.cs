@@ -228,10 +228,10 @@ namespace AgricultureApp
                 (Xamarin.Forms.Application.Current as App).ShowMainPage(PageType.Dashboard);
 
                 // The email is composed after the app has returned to the dashboard. The subject
-                // stays in English whatever the language setting. Both recipients are given in one
-                // string separated by a semicolon.
+                // stays in English whatever the language setting. Each recipient is given on its own.
                 var emailMessage = new EmailMessageBuilder()
-                    .To("officer.one@agriculture.example;officer.two@agriculture.example")
+                    .To("officer.one@agriculture.example")
+                    .To("officer.two@agriculture.example")
                     .Subject("Extention Services Request")
                     .Body(body)
                     .WithAttachment(record.mediaFile.Path, "image/jpeg")

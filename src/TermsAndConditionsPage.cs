@@ -67,12 +67,12 @@ namespace AgricultureApp
                 "<p align=\"justify\">" +
                 "The version of the MobileApp may be upgraded from time to time to add support for new functions and services.</p>" +
                 "<p align=\"justify\">" +
-                "nWe may terminate use of the MobileApp at any time by giving notice of termination to you. Upon any termination: (a) the rights and licenses granted to you herein shall terminate; (b) you must cease all use of the MobileApp. </p>" +
+                "We may terminate use of the MobileApp at any time by giving notice of termination to you. Upon any termination: (a) the rights and licenses granted to you herein shall terminate; (b) you must cease all use of the MobileApp. </p>" +
                 "<p align=\"justify\">" +
                 "Without prejudice to the other terms on limitation of liability and disclaimer of warranties set out within, we are not liable to you for any damage or alteration to your equipment including but not limited to computer equipment, handheld device or mobile telephones as a result of the installation or use of the MobileApp. </p>" +
                 "<p align=\"justify\">" +
                 "The downloading of other applications, any technical faults, misuse of your device, battery life, connectivity issues, and any other factors may arise beyond any reasonable control. In this regard, we shall not be held liable in the event of any technical malfunctions of the MobileApp arising from any of the aforementioned factors during the usage.</p>" +
-                "<html><body>";
+                "</body></html>";
             // Maltese version of the same terms, built with the same viewport meta and style head
             // as the English text.
             var MTHtml = "<html><meta name=\"viewport\" content=\"width=device-width, initial-scale=1\">" +
@@ -108,7 +108,7 @@ namespace AgricultureApp
                 "Tniżżil ta' apps oħra, b'xi difetti tekniċi, użu ħażin ta' tagħmir tiegħek, ħajja tal-batterija, kwistjonijiet ta’ konnettività u kwalunkwe fattur ieħor li jistgħu jinqalgħu lil hinn minn kull kontroll raġonevoli.</p>"+
                 "<p align=\"justify\">"+
                 "F'dan ir-rigward, aħna ma nistgħux ninżammu responsabbli f’każ ta’ xi ħsarat tekniċi li jirriżultaw min kwalunkwe fattur msemmija hawn fuq waqt l-uzu ta’ din il mobile app.</p>" +
-                "<html><body>";
+                "</body></html>";
             // HtmlWebViewSource holds the markup as a string, so the whole document is built
             // before being set here.
             html.Html = bEnglish? ENHtml : MTHtml;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using Xamarin.Forms;
 using System.Collections.Generic;
@@ -353,13 +354,13 @@ namespace AgricultureApp
             {
                 // Only the month name is taken from this date, so any fixed year and day 1 work.
                 // Month must be in 1..12 or the DateTime constructor throws.
-                shortDateLabel.Text = forecasts.forcast[nCurrentIdx].dayOfMonth.ToString() + " " + new DateTime(2010, forecasts.forcast[nCurrentIdx].Month, 1).ToString("MMMM").ToUpper();
+                shortDateLabel.Text = forecasts.forcast[nCurrentIdx].dayOfMonth.ToString() + " " + new DateTime(2010, forecasts.forcast[nCurrentIdx].Month, 1).ToString("MMMM", CultureInfo.InvariantCulture).ToUpper();
             }
             else
             {
-                // The month name comes from the device culture and is lower-cased before
+                // The English month name, whatever the device culture, is lower-cased before
                 // translation. A name that does not match an English key is returned untranslated.
-                shortDateLabel.Text = forecasts.forcast[nCurrentIdx].dayOfMonth.ToString() + " " + TransalteMonth(new DateTime(2010, forecasts.forcast[nCurrentIdx].Month, 1).ToString("MMMM").ToLower()).ToUpper();
+                shortDateLabel.Text = forecasts.forcast[nCurrentIdx].dayOfMonth.ToString() + " " + TransalteMonth(new DateTime(2010, forecasts.forcast[nCurrentIdx].Month, 1).ToString("MMMM", CultureInfo.InvariantCulture).ToLower()).ToUpper();
             }
             if (bEnglish)
             {

@@ -58,12 +58,14 @@ namespace AgricultureApp.Tests
         [Fact]
         public void ChangePasswordSendsTheNewPasswordAndStoresIt()
         {
-            var output = Run(Login.Concat(new[] { "menu", "tap CHANGE PASSWORD", "type 1 hives2027", "type 2 hives2027", "tap CHANGE PASSWORD" }).ToArray());
+            // A character typed in the middle of a full field (15 at most) is refused.
+            var output = Run(Login.Concat(new[] { "menu", "tap CHANGE PASSWORD", "type 1 hives2027-olive", "type 1 hives2027X-olive",
+                "type 2 hives2027-olive", "tap CHANGE PASSWORD" }).ToArray());
 
             Assert.Contains("ALERT: Information: Password changed [OK]", output);
             Assert.Contains("<LIVESTOCK>", Last(output));
-            Assert.Equal("hives2027", Store.FindAccount(Email).Password);
-            Assert.Equal(new[] { Email, "hives2027" }, File.ReadAllLines(Path.Combine(DataFolder, "credentials")));
+            Assert.Equal("hives2027-olive", Store.FindAccount(Email).Password);
+            Assert.Equal(new[] { Email, "hives2027-olive" }, File.ReadAllLines(Path.Combine(DataFolder, "credentials")));
         }
 
         [Fact]

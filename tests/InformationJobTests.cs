@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -18,7 +19,7 @@ namespace AgricultureApp.Tests
             var output = Run("tap EXTENSION SERVICES", "tap TAKE PHOTO", "tap NEXT", "type 1 Anna Vella", "type 2 21000000", "type 3 Spots on the lemon leaves", "tap SUBMIT DESCRIPTION BY EMAIL");
 
             var mail = output.Substring(output.IndexOf("== MAIL CLIENT =="));
-            Assert.Contains("To: officer.one@agriculture.example;officer.two@agriculture.example\nSubject: Extention Services Request\n", mail);
+            Assert.Contains("To: officer.one@agriculture.example\nTo: officer.two@agriculture.example\nSubject: Extention Services Request\n", mail);
             Assert.Contains("Name & Surname : Anna Vella\n\nTelephone No: 21000000\n\nLatitude: 36.05\n\nLongitude:14.24\n\nDescription :\n\nSpots on the lemon leaves", mail);
             var attachment = mail.Split('\n').Single(l => l.StartsWith("Attachment: ")).Substring(12).Replace(" (image/jpeg)", "");
             Assert.True(File.Exists(attachment));
@@ -68,14 +69,19 @@ namespace AgricultureApp.Tests
             Assert.DoesNotContain("ALERT", page);
         }
 
+        static readonly string[] MalteseMonths = { "JANNAR", "FRAR", "MARZU", "APRIL", "MEJJU", "ĠUNJU", "LULJU", "AWWISSU", "SETTEMBRU", "OTTUBRU", "NOVEMBRU", "DIĊEMBRU" };
+
         [Fact]
         public void WeatherShowsFiveDaysFromTodayWithNextAndPrevious()
         {
+            // A device whose own language is neither English nor Maltese.
+            Settings["LC_ALL"] = "de_DE.UTF-8";
+
             var output = Run("menu", "tap WEATHER", "tap wnext", "tap wnext", "tap wnext", "tap wnext", "tap wprev");
 
             var steps = output.Split("\n> ");
             var today = steps[2];
-            Assert.Contains(DateTime.Today.DayOfWeek.ToString().ToUpper() + "\n" + DateTime.Today.Day + " ", today);
+            Assert.Contains(DateTime.Today.DayOfWeek.ToString().ToUpper() + "\n" + DateTime.Today.Day + " " + DateTime.Today.ToString("MMMM", CultureInfo.InvariantCulture).ToUpper() + "\n", today);
             Assert.Contains("CLEAR\nHUMIDITY 65%\nWIND NW FORCE 3\nCURRENT TEMPERATURE\n17°C", today);
             Assert.DoesNotContain("<image wprev>", today);
             var fifth = steps[6];
@@ -83,6 +89,9 @@ namespace AgricultureApp.Tests
             Assert.Contains("MOSTLY CLEAR\nHUMIDITY 60%\nWIND N FORCE 2\nHIGH\n18°C\nLOW\n11°C", fifth);
             Assert.DoesNotContain("<image wnext>", fifth);
             Assert.Contains("THUNDERSTORM\nHUMIDITY 88%\nWIND NE FORCE 6\nHIGH\n16°C\nLOW\n10°C", Last(output));
+
+            output = Run("menu", "tap LANGUAGE", "tap mt", "menu", "tap IT-TEMP");
+            Assert.Contains("\n" + DateTime.Today.Day + " " + MalteseMonths[DateTime.Today.Month - 1] + "\n", Last(output));
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Plugin.Messaging package, which NuGet does not serve. There is no mail client
-// here: the stand-in client prints each message it is handed (to, subject, body, attachments) on
-// standard output, where the user reads it.
+// here: the stand-in client prints each message it is handed (each recipient, subject, body,
+// attachments) on standard output, where the user reads it.
 using System;
 using System.Collections.Generic;
 
@@ -25,7 +25,7 @@ namespace Plugin.Messaging
 
     public interface IEmailMessage
     {
-        string To { get; }
+        IList<string> Recipients { get; }
         string Subject { get; }
         string Message { get; }
         IList<string> Attachments { get; }
@@ -33,7 +33,7 @@ namespace Plugin.Messaging
 
     class EmailMessage : IEmailMessage
     {
-        public string To { get; set; } = "";
+        public IList<string> Recipients { get; } = new List<string>();
         public string Subject { get; set; } = "";
         public string Message { get; set; } = "";
         public IList<string> Attachments { get; } = new List<string>();
@@ -45,7 +45,7 @@ namespace Plugin.Messaging
 
         public EmailMessageBuilder To(string to)
         {
-            email.To = to;
+            email.Recipients.Add(to);
             return this;
         }
 
@@ -75,12 +75,13 @@ namespace Plugin.Messaging
         public bool CanSendEmail => true;
 
         public void SendEmail(string to, string subject, string message) =>
-            SendEmail(new EmailMessage { To = to, Subject = subject, Message = message });
+            SendEmail(new EmailMessageBuilder().To(to).Subject(subject).Body(message).Build());
 
         public void SendEmail(IEmailMessage email)
         {
             Console.WriteLine("== MAIL CLIENT ==");
-            Console.WriteLine("To: " + email.To);
+            foreach (var recipient in email.Recipients)
+                Console.WriteLine("To: " + recipient);
             Console.WriteLine("Subject: " + email.Subject);
             Console.WriteLine("Body:");
             Console.WriteLine(email.Message);
