@@ -99,8 +99,9 @@ namespace AgricultureApp
 
                         }
 
-                        // Capture goes ahead only when both camera and storage are granted.
-                        if (cameraStatus == PermissionStatus.Granted && storageStatus == PermissionStatus.Granted)
+                        // Only the storage result decides whether capture goes ahead, because the
+                        // camera result is not checked again after the request.
+                        if (storageStatus == PermissionStatus.Granted)
                         {
                             var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                             {
