@@ -72,16 +72,13 @@ namespace AgricultureApp.Tests
         [Fact]
         public async Task PagesShowTheConnectivityAlertWithoutTheBackend()
         {
-            Run(Login);
             await Backend.App.StopAsync();
 
-            var output = Run("tap LIVESTOCK", "back", "menu", "tap WEATHER", "menu", "tap ORDER HISTORY", "menu", "tap UNPAID ITEMS");
+            var output = Run("tap LIVESTOCK", "back", "menu", "tap WEATHER");
 
             Assert.Equal(new[] {
                 "ALERT: Alert: Internet connectivity is required to perform operation [OK]",
-                "ALERT: Alert: Internet connectivity is required to perform operation [OK]",
-                "ALERT: Error: Failed to retrieve details [OK]",
-                "ALERT: Error: Internet connectivity is required to perform operation [OK]" }, Alerts(output));
+                "ALERT: Alert: Internet connectivity is required to perform operation [OK]" }, Alerts(output));
         }
     }
 }

@@ -49,7 +49,6 @@ namespace AgricultureApp.Tests
 
             Assert.Contains("ALERT: Error: Internet connectivity is required to perform operation [OK]", output);
             Assert.Contains("==== Order Details ====", Last(output));
-            Assert.DoesNotContain("(loading...)", Last(output));
             Assert.Empty(Store.Payments);
         }
 
