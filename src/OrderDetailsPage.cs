@@ -42,8 +42,8 @@ namespace AgricultureApp
                 if (orderDetails.boundToDeposit)
                 {
 
-                    bool b = await DisplayAlert(AppResources.Information, AppResources.DepositQuery, AppResources.Yes, AppResources.No);
-                    if (!b)
+                    bool confirmed = await DisplayAlert(AppResources.Information, AppResources.DepositQuery, AppResources.Yes, AppResources.No);
+                    if (!confirmed)
                     {
                         return;
                     }

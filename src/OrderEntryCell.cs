@@ -11,25 +11,25 @@ namespace AgricultureApp
 	{
 		public OrderEntryCell ()
 		{
-			var lblNumber = new CustomLabel ();
+			var lblTotal = new CustomLabel ();
 			// "payment" is a bundled image resource name, the same icon for every row.
 			var image = new Image {WidthRequest = 80, HeightRequest = 80, Aspect = Aspect.AspectFit, Source = "payment"};
-			lblNumber.SetBinding (Label.TextProperty, "totalUI");
-			lblNumber.LineBreakMode = LineBreakMode.WordWrap;
+			lblTotal.SetBinding (Label.TextProperty, "totalUI");
+			lblTotal.LineBreakMode = LineBreakMode.WordWrap;
 
 
 			var lblDate = new CustomLabel ();
 			lblDate.SetBinding (Label.TextProperty, "dateUI");
 			lblDate.LineBreakMode = LineBreakMode.WordWrap;
-			var lblStatus = new CustomLabel ();
-			lblStatus.SetBinding (Label.TextProperty, "orderUI");
-			lblStatus.LineBreakMode = LineBreakMode.WordWrap;
+			var lblOrder = new CustomLabel ();
+			lblOrder.SetBinding (Label.TextProperty, "orderUI");
+			lblOrder.LineBreakMode = LineBreakMode.WordWrap;
 			var descriptionCell = new StackLayout {
 				Padding = new Thickness (5, 10, 5, 10),
 
 				HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.CenterAndExpand,
 				Children = {
-					lblStatus,lblDate, lblNumber
+					lblOrder,lblDate, lblTotal
 				}
 			};
 

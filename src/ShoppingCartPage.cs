@@ -18,7 +18,7 @@ namespace AgricultureApp
         ActivityIndicator loadingView;
         AbsoluteLayout overlay;
         CustomButton checkoutBtn;
-        CustomLabel customLabel;
+        CustomLabel totalLabel;
 
         /// <summary>
         /// Bound to the list; rows are rebuilt from the local database each time the page appears,
@@ -42,8 +42,8 @@ namespace AgricultureApp
 
                 // Nothing is sent unless the user confirms; declining leaves cart and screen
                 // unchanged.
-                bool b = await DisplayAlert(AppResources.Information, AppResources.PlaceOrder, AppResources.Yes, AppResources.No);
-                if (b)
+                bool confirmed = await DisplayAlert(AppResources.Information, AppResources.PlaceOrder, AppResources.Yes, AppResources.No);
+                if (confirmed)
                 {
 
                     loadingView.IsRunning = true;
@@ -150,10 +150,10 @@ namespace AgricultureApp
             infoGrid.RowSpacing = 15;
 
             CustomLabel totlabel = new CustomLabel { Text = AppResources.Total, FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)) };
-            customLabel = new CustomLabel { FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)) };
+            totalLabel = new CustomLabel { FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)) };
 
             infoGrid.Children.Add(totlabel, 0, 0);
-            infoGrid.Children.Add(customLabel, 1, 0);
+            infoGrid.Children.Add(totalLabel, 1, 0);
 
             StackLayout top_stack = new StackLayout
             {
@@ -221,8 +221,6 @@ namespace AgricultureApp
         void CalculateTotal()
         {
             List<ShoppingChartItem> items = App.Db.ListShoppingItems();
-            
-            List<ItemTO> people = new List<ItemTO>();
 
             double total = 0;
             foreach (ShoppingChartItem Item in items)
@@ -242,7 +240,7 @@ namespace AgricultureApp
             }
 
 
-            customLabel.Text = HelperPrice.FormatInEuro(total);
+            totalLabel.Text = HelperPrice.FormatInEuro(total);
 
         }
 
@@ -268,11 +266,11 @@ namespace AgricultureApp
                 lstEntry.Clear();
 
                 List<ShoppingChartItem> items = App.Db.ListShoppingItems();
-                List<ItemTO> people = new List<ItemTO>();
+                List<ItemTO> entries = new List<ItemTO>();
 
                 foreach (ShoppingChartItem Item in items)
                 {
-                    people.Add(new ItemTO
+                    entries.Add(new ItemTO
                     {
                         CardId = Item.Id,
                         Id = Item.ItemID,
@@ -293,31 +291,30 @@ namespace AgricultureApp
 
                
 
-                foreach (ItemTO attractionsTO in people)
+                foreach (ItemTO entry in entries)
                 {
 
                     // The visible title is replaced in place by the chosen language's text, and
                     // the English title is lost for this object.
-                    attractionsTO.Title = bEnglish ? attractionsTO.Title : attractionsTO.TitleMt;
+                    entry.Title = bEnglish ? entry.Title : entry.TitleMt;
 
 
                     // Uses the same deposit-over-price rule as CalculateTotal, so each row's label
                     // agrees with how it is summed.
-                    if (attractionsTO.Deposit > 0)
+                    if (entry.Deposit > 0)
                     {
-                        attractionsTO.PriceUI = AppResources.Deposit + ": " + HelperPrice.FormatInEuro(attractionsTO.Deposit);
+                        entry.PriceUI = AppResources.Deposit + ": " + HelperPrice.FormatInEuro(entry.Deposit);
                     }
                     else
                     {
-                        attractionsTO.PriceUI = AppResources.Price + ": " + HelperPrice.FormatInEuro(attractionsTO.Price);
+                        entry.PriceUI = AppResources.Price + ": " + HelperPrice.FormatInEuro(entry.Price);
                     }
 
-                    attractionsTO.AmountUI = AppResources.Amount + ": " + attractionsTO.Amount.ToString();
-                    attractionsTO.AmountTextColor = App.TextColor;
-                    attractionsTO.Thumbnail = attractionsTO.Thumbnail;
-                    attractionsTO.ThumbnailUrl = App.BACKENDADDR + attractionsTO.Thumbnail;
+                    entry.AmountUI = AppResources.Amount + ": " + entry.Amount.ToString();
+                    entry.AmountTextColor = App.TextColor;
+                    entry.ThumbnailUrl = App.BACKENDADDR + entry.Thumbnail;
 
-                    lstEntry.Add(attractionsTO);
+                    lstEntry.Add(entry);
 
                 }
 
