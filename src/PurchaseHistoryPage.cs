@@ -75,10 +75,8 @@ namespace AgricultureApp
                             response = await new OrderServices().GetPaidOrders(to.Token, page+1, pagesize);
                             if (response.error == Error.Success)
                             {
-                                // This local hides the field of the same name; only this.lstEntry
-                                // is bound to the list.
-                                var lstEntry = (List<AgriOrderTO>)response.payload;
-                                foreach (var l in lstEntry)
+                                var orders = (List<AgriOrderTO>)response.payload;
+                                foreach (var l in orders)
                                 {
                                     // The deposit note is appended only when Deposit is set, e.g.
                                     // "Total: €12.00 ( Deposit ) ".
@@ -97,7 +95,7 @@ namespace AgricultureApp
 
                                 // An empty page leaves page unchanged, so the next time the last
                                 // row appears the same page number is requested again.
-                                if (lstEntry.Count > 0)
+                                if (orders.Count > 0)
                                     page++;
                             }
                             else if (response.error == Error.CommError)

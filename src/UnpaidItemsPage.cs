@@ -65,10 +65,9 @@ namespace AgricultureApp
                             response = await new OrderServices().GetUnPaidOrders(to.Token, page + 1, pagesize);
                             if (response.error == Error.Success)
                             {
-                                // This local hides the bound field; new rows go to this.lstEntry.
-                                var lstEntry = (List<AgriOrderTO>)response.payload;
+                                var orders = (List<AgriOrderTO>)response.payload;
 
-                                foreach (var l in lstEntry)
+                                foreach (var l in orders)
                                 {
                                     l.orderUI = AppResources.Order+" : " + l.Id;
                                     l.totalUI = AppResources.Total+ " : " + HelperPrice.FormatInEuro(l.total);
@@ -79,7 +78,7 @@ namespace AgricultureApp
                                 }
                                 // An empty page keeps page unchanged, so the same page is asked
                                 // for again on the next scroll.
-                                if (lstEntry.Count > 0)
+                                if (orders.Count > 0)
                                     page++;
                             }
                             else if (response.error == Error.CommError)
