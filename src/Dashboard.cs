@@ -15,7 +15,7 @@ namespace AgricultureApp
         bool emailerror;
         Image cartImg;
         CustomLabel labelCart;
-        Image leftImg5;
+        Image rightImg5;
         BoxView view5;
         CustomLabel label;
 
@@ -123,9 +123,9 @@ namespace AgricultureApp
             rightImg3.HorizontalOptions = LayoutOptions.Center;
             
             // right
-            leftImg5 = new Image();
-            leftImg5.Source = ImageSource.FromFile("next");
-            leftImg5.HorizontalOptions = LayoutOptions.Center;
+            rightImg5 = new Image();
+            rightImg5.Source = ImageSource.FromFile("next");
+            rightImg5.HorizontalOptions = LayoutOptions.Center;
           
         
 
@@ -322,9 +322,9 @@ namespace AgricultureApp
             }
 
             // Tapping the note opens the information page.
-            var listSelectedGesture = new TapGestureRecognizer();
-                listSelectedGesture.NumberOfTapsRequired = 1;
-            listSelectedGesture.Tapped += async (s, e) =>
+            var informationGesture = new TapGestureRecognizer();
+                informationGesture.NumberOfTapsRequired = 1;
+            informationGesture.Tapped += async (s, e) =>
             {
 
                 // Taps are ignored while the loading indicator runs; all navigation pushes here
@@ -333,7 +333,7 @@ namespace AgricultureApp
                 await Navigation.PushAsync(new InformationPage(), false);
            
             };
-            label.GestureRecognizers.Add(listSelectedGesture);
+            label.GestureRecognizers.Add(informationGesture);
 
             grid.Children.Add(leftImg1, 0, 0);
             grid.Children.Add(name1, 1, 0);
@@ -355,14 +355,14 @@ namespace AgricultureApp
             {
                 grid.Children.Add(cartImg, 0, 3);
                 grid.Children.Add(labelCart, 1, 3);
-                grid.Children.Add(leftImg5, 2, 3);
+                grid.Children.Add(rightImg5, 2, 3);
             }
 
             // Extension services
 
-            var phooGesture = new TapGestureRecognizer();
-            phooGesture.NumberOfTapsRequired = 1;
-            phooGesture.Tapped += async (s, e) =>
+            var photoGesture = new TapGestureRecognizer();
+            photoGesture.NumberOfTapsRequired = 1;
+            photoGesture.Tapped += async (s, e) =>
             {
             
                 if (loadingView.IsRunning) { return; }
@@ -375,9 +375,9 @@ namespace AgricultureApp
 
             // Trees and Plants
 
-            var listSelectedGesture2 = new TapGestureRecognizer();
-            listSelectedGesture2.NumberOfTapsRequired = 1;
-            listSelectedGesture2.Tapped += async (s, e) =>
+            var treesGesture = new TapGestureRecognizer();
+            treesGesture.NumberOfTapsRequired = 1;
+            treesGesture.Tapped += async (s, e) =>
             {
 
                 if (loadingView.IsRunning) { return; }
@@ -389,9 +389,9 @@ namespace AgricultureApp
 
             };
 
-            var listSelectedGesture3 = new TapGestureRecognizer();
-            listSelectedGesture3.NumberOfTapsRequired = 1;
-            listSelectedGesture3.Tapped += async (s, e) =>
+            var livestockGesture = new TapGestureRecognizer();
+            livestockGesture.NumberOfTapsRequired = 1;
+            livestockGesture.Tapped += async (s, e) =>
             {
 
                 if (loadingView.IsRunning) { return; }
@@ -413,9 +413,9 @@ namespace AgricultureApp
 
             };
 
-            var listSelectedGesture1 = new TapGestureRecognizer();
-            listSelectedGesture1.NumberOfTapsRequired = 1;
-            listSelectedGesture1.Tapped += async (s, e) =>
+            var cartGesture = new TapGestureRecognizer();
+            cartGesture.NumberOfTapsRequired = 1;
+            cartGesture.Tapped += async (s, e) =>
             {
 
                 if (loadingView.IsRunning) { return; }
@@ -425,27 +425,27 @@ namespace AgricultureApp
 
             // Each row shares one recognizer across its background, icon, title and arrow, so a
             // tap anywhere in the row navigates.
-            view1.GestureRecognizers.Add(listSelectedGesture3);
-            leftImg1.GestureRecognizers.Add(listSelectedGesture3);
-            name1.GestureRecognizers.Add(listSelectedGesture3);
-            rightImg1.GestureRecognizers.Add(listSelectedGesture3);
+            view1.GestureRecognizers.Add(livestockGesture);
+            leftImg1.GestureRecognizers.Add(livestockGesture);
+            name1.GestureRecognizers.Add(livestockGesture);
+            rightImg1.GestureRecognizers.Add(livestockGesture);
 
-            view2.GestureRecognizers.Add(phooGesture);
-            leftImg2.GestureRecognizers.Add(phooGesture);
-            name2.GestureRecognizers.Add(phooGesture);
-            rightImg2.GestureRecognizers.Add(phooGesture);
+            view2.GestureRecognizers.Add(photoGesture);
+            leftImg2.GestureRecognizers.Add(photoGesture);
+            name2.GestureRecognizers.Add(photoGesture);
+            rightImg2.GestureRecognizers.Add(photoGesture);
 
-            view3.GestureRecognizers.Add(listSelectedGesture2);
-            leftImg3.GestureRecognizers.Add(listSelectedGesture2);
-            name3.GestureRecognizers.Add(listSelectedGesture2);
-            rightImg3.GestureRecognizers.Add(listSelectedGesture2);
+            view3.GestureRecognizers.Add(treesGesture);
+            leftImg3.GestureRecognizers.Add(treesGesture);
+            name3.GestureRecognizers.Add(treesGesture);
+            rightImg3.GestureRecognizers.Add(treesGesture);
 
             // The cart recognizer is attached even when the cart row is not in the grid; it only
             // takes effect when those views are added.
-            view5.GestureRecognizers.Add(listSelectedGesture1);
-            cartImg.GestureRecognizers.Add(listSelectedGesture1);
-            labelCart.GestureRecognizers.Add(listSelectedGesture1);
-            leftImg5.GestureRecognizers.Add(listSelectedGesture1);
+            view5.GestureRecognizers.Add(cartGesture);
+            cartImg.GestureRecognizers.Add(cartGesture);
+            labelCart.GestureRecognizers.Add(cartGesture);
+            rightImg5.GestureRecognizers.Add(cartGesture);
 
 
 
