@@ -31,7 +31,7 @@ namespace AgricultureApp
             // The constructor chooses the first screen: the payment page when online, otherwise a
             // screen offering a retry.
             if (CrossConnectivity.Current.IsConnected)
-                ShowLoginPage(url);
+                ShowPaymentPage(url);
             else
                 ShowRetryPage();
         }
@@ -43,7 +43,7 @@ namespace AgricultureApp
             {
                 // While still offline a tap does nothing and the retry screen stays as it is.
                 if (CrossConnectivity.Current.IsConnected)
-                    ShowLoginPage(url);
+                    ShowPaymentPage(url);
             };
 
             var layout = new StackLayout { Padding = new Thickness(20, 0, 20, 0) };
@@ -113,13 +113,12 @@ namespace AgricultureApp
                     buttonExit.IsEnabled = false;
 
 
-                    // loadingView is the one created by the last ShowLoginPage call; it is not
+                    // loadingView is the one created by the last ShowPaymentPage call; it is not
                     // part of this layout, so it may not be visible here.
                     loadingView.IsRunning = true;
 
                    
-                    Request req = null;
-                    req = await new OrderServices().PayOrder(authtoken, new PayOrderTO
+                    Request req = await new OrderServices().PayOrder(authtoken, new PayOrderTO
                     {
                         orderID = transID,
                         lang = language
@@ -134,7 +133,7 @@ namespace AgricultureApp
                     {
                         ResponsePayOrderTO r = (ResponsePayOrderTO)req.payload;
                         url = r.url;
-                        ShowLoginPage(url);
+                        ShowPaymentPage(url);
                     }
                     else
                     {
@@ -183,7 +182,7 @@ namespace AgricultureApp
         }
 
 
-        private void ShowLoginPage(string siteurl)
+        private void ShowPaymentPage(string siteurl)
         {
             WebView webView = new WebView
             {
@@ -225,10 +224,9 @@ namespace AgricultureApp
                     }
                     else
                     {
-                        // If the status query fails, status 7 is used and cast to PaymentState,
-                        // and the result page is built from that.
+                        // If the status query fails, the result page is built for PaymentState.Error.
                         paymentStatusTO = new PaymentStatusTO();
-                        paymentStatusTO.status = 7;
+                        paymentStatusTO.status = (int)PaymentState.Error;
                     }
 
                     ShowCompletePage((PaymentState)paymentStatusTO.status, dicParams["ProviderRef"]);
