@@ -164,20 +164,20 @@ namespace AgricultureApp
 
                     if (CrossMedia.Current.IsPickPhotoSupported)
                     {
-                        var task = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                        var file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                         {
                             PhotoSize = PhotoSize.Medium,
                             CompressionQuality = 90
                         });
 
-                        if (task != null)
+                        if (file != null)
                         {
                             // The picked file is stored before the size check. A picture rejected
                             // for being smaller than 512 px still remains in record.mediaFile, and
                             // Next will accept it.
-                            record.mediaFile = task;
+                            record.mediaFile = file;
 
-                            var dimension = DependencyService.Get<IImageTransform>().GetJpegDimenstion(task);
+                            var dimension = DependencyService.Get<IImageTransform>().GetJpegDimenstion(file);
 
                             // The photo is rejected when either side is under 512 px. For example,
                             // 800x400 fails because its height is too small.
@@ -194,13 +194,13 @@ namespace AgricultureApp
 
                             if (Device.RuntimePlatform.Equals("iOS"))
                             {
-                                var iFileSystem = DependencyService.Get<IImageTransform>();
+                                var imageTransform = DependencyService.Get<IImageTransform>();
 
                                 // On iOS the preview is a 400x400 JPEG re-encoded from the picked
                                 // file. The factory re-creates the MemoryStream each time the
                                 // source is loaded, so a stream that was already read is never
                                 // reused.
-                                iOSImg.Source = ImageSource.FromStream(() => new MemoryStream(iFileSystem.ResizeJpeg(task, 400, 400)));
+                                iOSImg.Source = ImageSource.FromStream(() => new MemoryStream(imageTransform.ResizeJpeg(file, 400, 400)));
                             }
                             else
                             {

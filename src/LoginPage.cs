@@ -27,7 +27,7 @@ namespace AgricultureApp
         {
 
             Title = App.Title;
-            Image facebookLogo = new Image
+            Image logo = new Image
             {
                 Aspect = Aspect.AspectFit,
                 Source = ImageSource.FromFile("splashicon")
@@ -179,7 +179,7 @@ namespace AgricultureApp
             {
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Padding = new Thickness(10, 10, 20, 10),
-                Children = { facebookLogo, lblDescription }
+                Children = { logo, lblDescription }
             };
 
             content = new StackLayout

@@ -14,7 +14,7 @@ namespace AgricultureApp
     {
         private ActivityIndicator loadingView;
         private CustomEntry entryEmail;
-        private CustomButton changeButton;
+        private CustomButton resetButton;
 
         public ResetPasswordPage()
         {
@@ -22,7 +22,7 @@ namespace AgricultureApp
 
 
     
-            changeButton = new CustomButton
+            resetButton = new CustomButton
             {
                 Text = bEnglish ? "RESET" : "IRRESETJA",
 
@@ -40,7 +40,7 @@ namespace AgricultureApp
 
             // Checks run in order (empty, then pattern) so the user gets one message and returns
             // to the field before any request is sent.
-            changeButton.Clicked += async (sender, e) =>
+            resetButton.Clicked += async (sender, e) =>
             {
                
 
@@ -110,7 +110,7 @@ namespace AgricultureApp
                 Children =
                 {
                     entryEmail,
-                    changeButton
+                    resetButton
                 }
             };
 
@@ -164,7 +164,7 @@ namespace AgricultureApp
         public void EnableControls(Boolean bEnable)
         {
            
-            changeButton.IsEnabled = bEnable;
+            resetButton.IsEnabled = bEnable;
         
         }
 
