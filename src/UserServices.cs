@@ -49,11 +49,11 @@ namespace AgricultureApp
 
                           
 
-                            var responseTO = await response.Content.ReadAsStringAsync();
+                            var content = await response.Content.ReadAsStringAsync();
 
                             // On success the payload is an AuthResponseTO; callers must check
                             // error before casting payload.
-                            request.payload = JsonConvert.DeserializeObject<AuthResponseTO>(responseTO);
+                            request.payload = JsonConvert.DeserializeObject<AuthResponseTO>(content);
 
                             request.error = Error.Success;
 
@@ -61,11 +61,11 @@ namespace AgricultureApp
                         else
                         {
 
-                            var errorResponseTO = await response.Content.ReadAsStringAsync();
+                            var errorContent = await response.Content.ReadAsStringAsync();
 
                             // On failure the payload is a FailedResponseTO instead, so the payload
                             // type depends on the error value.
-                            request.payload = JsonConvert.DeserializeObject <FailedResponseTO>(errorResponseTO);
+                            request.payload = JsonConvert.DeserializeObject <FailedResponseTO>(errorContent);
 
                             // Only 403 counts as a credential failure; every other non-success
                             // status maps to Failed.
@@ -252,9 +252,9 @@ namespace AgricultureApp
                         if (response.IsSuccessStatusCode)
                         {
 
-                            var responseTO = await response.Content.ReadAsStringAsync();
+                            var content = await response.Content.ReadAsStringAsync();
 
-                            request.payload = JsonConvert.DeserializeObject<AuthResponseTO>(responseTO);
+                            request.payload = JsonConvert.DeserializeObject<AuthResponseTO>(content);
 
                             request.error = Error.Success;
 
@@ -262,9 +262,9 @@ namespace AgricultureApp
                         else
                         {
 
-                            var errorResponseTO = await response.Content.ReadAsStringAsync();
+                            var errorContent = await response.Content.ReadAsStringAsync();
 
-                            request.payload = JsonConvert.DeserializeObject<FailedResponseTO>(errorResponseTO);
+                            request.payload = JsonConvert.DeserializeObject<FailedResponseTO>(errorContent);
 
                             if (response.StatusCode == System.Net.HttpStatusCode.Forbidden)
                             {
@@ -337,18 +337,18 @@ namespace AgricultureApp
                     if (response.IsSuccessStatusCode)
                     {
 
-                        var responseTO = await response.Content.ReadAsStringAsync();
+                        var content = await response.Content.ReadAsStringAsync();
 
-                        request.payload = JsonConvert.DeserializeObject<AuthResponseTO>(responseTO);
+                        request.payload = JsonConvert.DeserializeObject<AuthResponseTO>(content);
 
                         request.error = Error.Success;
 
                     }
                     else
                     {
-                        var errorResponseTO = await response.Content.ReadAsStringAsync();
+                        var errorContent = await response.Content.ReadAsStringAsync();
 
-                        request.payload = JsonConvert.DeserializeObject<FailedResponseTO>(errorResponseTO);
+                        request.payload = JsonConvert.DeserializeObject<FailedResponseTO>(errorContent);
 
                         // Every failed status, 403 included, maps to Failed here, unlike Auth.
                         request.error = Error.Failed;
@@ -397,16 +397,16 @@ namespace AgricultureApp
                     if (response.IsSuccessStatusCode)
                     {
                         // The success body is read but not used; payload stays null on success.
-                        var responseTO = await response.Content.ReadAsStringAsync();
+                        var content = await response.Content.ReadAsStringAsync();
 
                         request.error = Error.Success;
 
                     }
                     else
                     {
-                        var errorResponseTO = await response.Content.ReadAsStringAsync();
+                        var errorContent = await response.Content.ReadAsStringAsync();
 
-                        request.payload = JsonConvert.DeserializeObject<FailedResponseTO>(errorResponseTO);
+                        request.payload = JsonConvert.DeserializeObject<FailedResponseTO>(errorContent);
 
                         request.error = Error.Failed;
 
@@ -432,7 +432,7 @@ namespace AgricultureApp
         /// Sets a new password with POST to updatepassword and the token alone as the auth header
         /// value.
         /// </summary>
-        public async Task<Request> UpdatePassword(UpdatePasswordTO resetPasswordTO, string token)
+        public async Task<Request> UpdatePassword(UpdatePasswordTO updatePasswordTO, string token)
         {
 
             Request request = new Request();
@@ -448,22 +448,22 @@ namespace AgricultureApp
 
                     string url = App.BACKENDADDR + "/api/v1/agriaccount/updatepassword";
 
-                    var json = JsonConvert.SerializeObject(resetPasswordTO);
+                    var json = JsonConvert.SerializeObject(updatePasswordTO);
 
                     var response = await client.PostAsync(url, new StringContent(json, Encoding.UTF8, "text/json"));
 
                     if (response.IsSuccessStatusCode)
                     {
-                        var responseTO = await response.Content.ReadAsStringAsync();
+                        var content = await response.Content.ReadAsStringAsync();
 
                         request.error = Error.Success;
 
                     }
                     else
                     {
-                        var errorResponseTO = await response.Content.ReadAsStringAsync();
+                        var errorContent = await response.Content.ReadAsStringAsync();
 
-                        request.payload = JsonConvert.DeserializeObject<FailedResponseTO>(errorResponseTO);
+                        request.payload = JsonConvert.DeserializeObject<FailedResponseTO>(errorContent);
 
                         request.error = Error.Failed;
 
