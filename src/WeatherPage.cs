@@ -104,9 +104,9 @@ namespace AgricultureApp
 
             };
 
-            TapGestureRecognizer PRevousTap = new TapGestureRecognizer();
-            PRevousTap.NumberOfTapsRequired = 1;
-            PRevousTap.Tapped += (s, e) =>
+            TapGestureRecognizer PreviousTap = new TapGestureRecognizer();
+            PreviousTap.NumberOfTapsRequired = 1;
+            PreviousTap.Tapped += (s, e) =>
             {
                 // This stops at the first forecast, so the index never goes below zero.
                 if (nCurrentIdx == 0)
@@ -115,7 +115,7 @@ namespace AgricultureApp
                 UpdateControls();
 
             };
-            prevImg.GestureRecognizers.Add(PRevousTap);
+            prevImg.GestureRecognizers.Add(PreviousTap);
             nextImg.GestureRecognizers.Add(NextTap);
 
 
@@ -396,43 +396,43 @@ namespace AgricultureApp
             return strVal;
 
         }
-        private int GetForce(string sp)
+        private int GetForce(string windspeed)
         {
             var speed = Decimal.Zero;
-            Decimal.TryParse(sp, out speed);
+            Decimal.TryParse(windspeed, out speed);
             // The speed string is parsed as a decimal and truncated toward zero, so 6.9 becomes 6
             // and falls in force 1. Text that fails to parse leaves speed at zero, which gives
             // force 0.
-            var sss = (int)speed;
+            var wholeSpeed = (int)speed;
             // Each band maps an integer speed to a Beaufort force from 0 to 12. For example, 25 is
             // in 20..30 and returns 4, and 118 or more returns 12.
-            if (sss < 2)
+            if (wholeSpeed < 2)
                 return 0;
-            if (sss >= 2 && sss <= 6)
+            if (wholeSpeed >= 2 && wholeSpeed <= 6)
                 return 1;
-            if (sss >= 7 && sss <= 12)
+            if (wholeSpeed >= 7 && wholeSpeed <= 12)
                 return 2;
-            if (sss >= 13 && sss <= 19)
+            if (wholeSpeed >= 13 && wholeSpeed <= 19)
                 return 3;
-            if (sss >= 20 && sss <= 30)
+            if (wholeSpeed >= 20 && wholeSpeed <= 30)
                 return 4;
-            if (sss >= 31 && sss <= 40)
+            if (wholeSpeed >= 31 && wholeSpeed <= 40)
                 return 5;
-            if (sss >= 41 && sss <= 51)
+            if (wholeSpeed >= 41 && wholeSpeed <= 51)
                 return 6;
-            if (sss >= 52 && sss <= 62)
+            if (wholeSpeed >= 52 && wholeSpeed <= 62)
                 return 7;
             // 62 is already caught by the force 7 band above, so this band only takes effect from
             // 63 to 75.
-            if (sss >= 62 && sss <= 75)
+            if (wholeSpeed >= 62 && wholeSpeed <= 75)
                 return 8;
-            if (sss >= 76 && sss <= 87)
+            if (wholeSpeed >= 76 && wholeSpeed <= 87)
                 return 9;
-            if (sss >= 88 && sss <= 103)
+            if (wholeSpeed >= 88 && wholeSpeed <= 103)
                 return 10;
-            if (sss >= 104 && sss <= 117)
+            if (wholeSpeed >= 104 && wholeSpeed <= 117)
                 return 11;
-            if (sss >= 118)
+            if (wholeSpeed >= 118)
                 return 12;
 
             // This is reached only for negative input that got past the first test, which cannot
