@@ -53,15 +53,13 @@ namespace AgricultureApp
 
 			stackLayout1.Children.Add(enLogo);
 			stackLayout1.Children.Add(new CustomLabel { Text = AppResources.LabelEnglish, HorizontalTextAlignment = TextAlignment.Center, FontSize = 16 });
-			var stackLayout1a = stackLayout1;
 
             var stackLayout1b = new StackLayout { Padding = new Thickness(10, IsIOS() ? 30 : 20, 10, 10) };
-                stackLayout1b.Children.Add(stackLayout1a);
-                var stackLayout1c = stackLayout1b;
+                stackLayout1b.Children.Add(stackLayout1);
 	
 			var stackLayout = new StackLayout();
 			stackLayout.Children.Add(grid);
-			stackLayout.Children.Add(stackLayout1c);
+			stackLayout.Children.Add(stackLayout1b);
 			var tapGestureRecognizer = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
 			// One recognizer serves both images, so the sender tells them apart: anything other
 			// than the Maltese flag counts as English.

@@ -119,7 +119,6 @@ namespace AgricultureApp
 
             var stackLayout1 = new StackLayout { Padding = new Thickness(5, 20, 10, 5) };
             stackLayout1.Children.Add(content);
-            var stackLayout1a = stackLayout1;
             var grid = new Grid();
             grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(25) });
             // The middle row sizes to the heading label, with 25 units above and 10 below forming
@@ -143,10 +142,9 @@ namespace AgricultureApp
 
             var stackLayout1b = new StackLayout();
             stackLayout1b.Children.Add(grid);
-            stackLayout1b.Children.Add(stackLayout1a);
-            var stackLayout1c = stackLayout1b;
+            stackLayout1b.Children.Add(stackLayout1);
 
-            Content = stackLayout1c;
+            Content = stackLayout1b;
 
         }
         /// <summary>
