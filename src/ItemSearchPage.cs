@@ -105,7 +105,7 @@ namespace AgricultureApp
                     // A product already in the shopping cart cannot be opened again; the user gets
                     // an alert instead.
                     if (App.Db.GetShoppingItems(entry.Id) == null)
-                        await Navigation.PushAsync(new ItemDetailPage((ItemTO)e.Item), false);
+                        await Navigation.PushAsync(new ItemDetailPage(entry), false);
                     else
                         await DisplayAlert(AppResources.Error, AppResources.AlreadyinShoppingCart, "OK");
                 }
@@ -137,7 +137,7 @@ namespace AgricultureApp
 
 						if (request.error == Error.Success && search == searchCount) {
 
-							// Assumes payload is a List<ItemTO> whenever error is NoError; any
+							// Assumes payload is a List<ItemTO> whenever error is Success; any
 							// other type throws and shows the generic alert.
 							var lst = (List<ItemTO>)request.payload;
 
