@@ -77,7 +77,6 @@ namespace AgricultureApp
                 loadingView.IsRunning = false;
                 if (obj.error == Error.Success)
                 {
-                    var success = (AuthResponseTO)obj.payload;
 					
 					// Awaiting a finished task again returns the same result, so this check always
 					// matches the one above.
@@ -122,14 +121,12 @@ namespace AgricultureApp
 					}
 					else
 					{
-						var failed = (FailedResponseTO)obj.payload;
 						await DisplayAlert(AppResources.Error, AppResources.LoginDetailsNotValid, "OK");
 					}
 	
                 }
                 else
                 {
-                    var failed = (FailedResponseTO)obj.payload;
                     await DisplayAlert(AppResources.Error, AppResources.LoginDetailsNotValid, "OK");
                 }
                 EnableControls(true);

@@ -137,7 +137,6 @@ namespace AgricultureApp
 				if (request.error == Error.Success) {
                     bool bError = false;
                     try {
-						var response=(AuthResponseTO)request.payload;
                         // Only one local user record is kept, so an existing record is overwritten
                         // rather than a second one added.
                         User user=App.Db.GetUser();
