@@ -29,17 +29,17 @@ namespace AgricultureApp
 			BitmapOptimizations = true
 
 			};
-			var image2 = new Image {HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, HeightRequest = 200};
+			var iosImage = new Image {HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, HeightRequest = 200};
 
 			if (fullqualified)
 			{
 				image.Source = ImageSource.FromUri (new Uri (entry.Photo));
-				image2.Source = ImageSource.FromUri (new Uri (entry.Photo));
+				iosImage.Source = ImageSource.FromUri (new Uri (entry.Photo));
 			}
 			else
 			{
 				image.Source = ImageSource.FromUri (new Uri (App.BACKENDADDR + entry.Photo));
-				image2.Source = ImageSource.FromUri (new Uri (App.BACKENDADDR + entry.Photo));
+				iosImage.Source = ImageSource.FromUri (new Uri (App.BACKENDADDR + entry.Photo));
 			}
 			Title = App.Title;
 
@@ -135,7 +135,7 @@ namespace AgricultureApp
 
 
             if (Xamarin.Forms.Device.RuntimePlatform.Equals("iOS"))
-				stack.Children.Add (image2);
+				stack.Children.Add (iosImage);
 			else
 				stack.Children.Add (image);
 
