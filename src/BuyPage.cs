@@ -224,7 +224,8 @@ namespace AgricultureApp
                     }
                     else
                     {
-                        // If the status query fails, the result page is built for PaymentState.Error.
+                        // If the status query fails, the result page is built for
+                        // PaymentState.Error.
                         paymentStatusTO = new PaymentStatusTO();
                         paymentStatusTO.status = (int)PaymentState.Error;
                     }
